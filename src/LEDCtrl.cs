@@ -152,8 +152,6 @@ namespace LANNOTRA
 		{
 			if (ID == "7033D")
 			{
-				int left = 0;
-	
 				if(gIO.useProtocol > 0)
 				{
 					// At or above this firmware value the rotating entry is added as the last
@@ -194,10 +192,8 @@ namespace LANNOTRA
 				if(gIO.useProtocol > 0)
 				{
 					// The format controls move into the freed data column.
-					left = lbLEDData.Left;
-					
-					lbLEDFormat.Left = left;
-					cboLedFormat.Left = left;
+					lbLEDFormat.Left = lbLEDData.Left;
+					cboLedFormat.Left = lbLEDData.Left;
 					
 					lbLEDData.Visible = false;
 					txtLED.Visible = false;
@@ -238,12 +234,9 @@ namespace LANNOTRA
 		}
 		private short SetLEDMode(short mode, short ledFormat)
 		{
-			short ret = 0;
 			CmdDebug cd = new CmdDebug("SetLEDMode");
 
-			ret = AIProtocol.SetLEDMode(gIO, ref cd, mode, ledFormat);
-		
-			return ret;
+			return AIProtocol.SetLEDMode(gIO, ref cd, mode, ledFormat);
 			
 		}
 		private short GetLEDMode()
@@ -313,12 +306,9 @@ namespace LANNOTRA
 		}
 		private short SetLEDData(string data)
 		{
-			short ret = 0;
 			CmdDebug cd = new CmdDebug("SetLEDData");
 			
-			ret = AIProtocol.SetLEDData(gIO, ref cd, data);
-			
-			return ret;
+			return AIProtocol.SetLEDData(gIO, ref cd, data);
 						
 		}
 
